@@ -95,24 +95,25 @@ namespace Zensaro.Common.Data.Configurations
         public static ConfigurationAccess GetConfigurationInstance(string file, bool reload = false)
         {
             // Keys are trimmed and lower-cased, so " A.db" and "a.db" share one instance; the
-            // instance keeps that normalised path as its file.
-            file = file.Trim().ToLower();
+            // instance opens and keeps the trimmed path as the caller gave it.
+            file = file.Trim();
+            string key = file.ToLower();
             lock (_lock)
             {
                 // With reload the old instance is replaced rather than refreshed, so callers still
                 // holding it keep its old cached data.
-                if (reload || !_fileToConfigInstance.ContainsKey(file))
+                if (reload || !_fileToConfigInstance.ContainsKey(key))
                 {
                     try
                     {
-                        _fileToConfigInstance[file] = new ConfigurationAccess(file);
+                        _fileToConfigInstance[key] = new ConfigurationAccess(file);
                     }
                     catch (Exception e)
                     {
                         throw new Exception(string.Format(ConstResource.FileLoadErr, file, e.Message));
                     }
                 }
-                return (ConfigurationAccess)_fileToConfigInstance[file];
+                return (ConfigurationAccess)_fileToConfigInstance[key];
             }
         }
 
@@ -145,8 +146,8 @@ namespace Zensaro.Common.Data.Configurations
 
         public bool IsConfigurationLoaded(string file)
         {
-            // Compares with the stored path, which GetConfigurationInstance stored trimmed and
-            // lower-cased, so a mixed-case path never matches.
+            // Compares with the stored path, which GetConfigurationInstance stored trimmed, with
+            // its case as the caller gave it.
             return ConfigurationFile == file;
         }
 
@@ -391,8 +392,10 @@ namespace Zensaro.Common.Data.Configurations
         {
             try
             {
-                // The view is read with whatever filter it currently has and key is not applied,
-                // so this reads the first row of that view.
+                // The view is filtered to key, so the first row is that parameter's; an unknown key
+                // has no row and throws.
+                dataSet.Tables[DataTableNames[(int)DataTableNamesEnum.ParameterView]].DefaultView.RowFilter =
+                    NameRowFilter(key);
                 DataTable temp = dataSet.Tables[DataTableNames[(int)DataTableNamesEnum.ParameterView]].DefaultView.ToTable();
 
                 return (bool)temp.Rows[0][ParameterTableHelper.EditableColNameParamRaw];
@@ -429,7 +432,7 @@ namespace Zensaro.Common.Data.Configurations
 
                 if (!editable)
                 {
-                    throw new Exception(string.Format(ConstResource.ParameterEditErr, key));
+                    throw new Exception(string.Format(ConstResource.ParameterEditErr, key, "the parameter is not editable"));
                 }
 
                 if (!File.Exists(configurationFile))
