@@ -50,6 +50,7 @@ Console.WriteLine("samples as Int32 = " + samples);
 config.SetValue("samples", 250);
 Console.WriteLine("samples after SetValue = " + config.GetValue("samples"));
 
+// SetValue updates the cached raw table only, so the view is read from a reloaded instance.
 Console.WriteLine("Parameter view, read again from the file:");
 foreach (DataRow row in ConfigurationAccess.GetConfigurationInstance(dbFile, true).GetValuesView().Rows)
 {
