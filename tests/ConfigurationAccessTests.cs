@@ -123,7 +123,10 @@ namespace Zensaro.Common.Data.Configurations.Tests
             string none = null;
             Assert.False(config.FixInvalidDBCharacters(ref none));
         }
+    }
 
+    public class ParameterTableHelperTests
+    {
         [Fact]
         public void ValueTypeMapsIndexToNameAndBack()
         {
