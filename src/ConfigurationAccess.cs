@@ -146,9 +146,9 @@ namespace Zensaro.Common.Data.Configurations
 
         public bool IsConfigurationLoaded(string file)
         {
-            // Compares with the stored path, which GetConfigurationInstance stored trimmed, with
-            // its case as the caller gave it.
-            return ConfigurationFile == file;
+            // Compares the trimmed path with the stored one, which GetConfigurationInstance stored
+            // trimmed, with its case as the caller gave it.
+            return ConfigurationFile == (file == null ? null : file.Trim());
         }
 
         /// <summary>

@@ -225,8 +225,8 @@ namespace Zensaro.Common.Data.Configurations
 
         /// <summary>
         /// Only the first set with the same array type is replaced. The new set goes to the end of
-        /// the list, and the whole list is then written to disk. The result of the save is not
-        /// checked.
+        /// the list, and the whole list is then written to disk. A failed save throws, with the
+        /// settings file named.
         /// </summary>
         public void SetParameters(QcSetting qcSetting)
         {
@@ -247,7 +247,10 @@ namespace Zensaro.Common.Data.Configurations
             {
                 _qcSettings = new List<QcSetting> { qcSetting };
             }
-            SaveUserSettingsToXml(_qcSettings);
+            if (!SaveUserSettingsToXml(_qcSettings))
+            {
+                throw new Exception(string.Format(ConstResource.SaveUserSettingsError, _qcSettingsFile));
+            }
         }
 
         #endregion
