@@ -177,19 +177,19 @@ namespace Zensaro.Common.Data.Configurations
         /// <summary>
         /// Method for format and handle the filter
         /// </summary>
-        /// <param name="rowFilter">The name of the parameter to look up.</param>
-        private string GetDataValue(string rowFilter)
+        /// <param name="key">The name of the parameter to look up.</param>
+        private string GetDataValue(string key)
         {
             try
             {
                 dataSet.Tables[DataTableNames[(int)DataTableNamesEnum.ParameterRaw]].DefaultView.RowFilter =
-                    NameRowFilter(rowFilter);
+                    NameRowFilter(key);
 
                 // ToTable is used only to count matches; zero matches is reported as the parameter
                 // not found.
                 if (dataSet.Tables[DataTableNames[(int)DataTableNamesEnum.ParameterRaw]].DefaultView.ToTable().Rows.Count == 0)
                 {
-                    throw new InstanceNotFoundException(string.Format(ConstResource.paramNotFound, rowFilter, configurationFile));
+                    throw new InstanceNotFoundException(string.Format(ConstResource.paramNotFound, key, configurationFile));
                 }
                 string colname = ParameterTableHelper.ValueColNameParamRaw;
                 // A row that is not editable returns its default value rather than its current
@@ -205,16 +205,12 @@ namespace Zensaro.Common.Data.Configurations
             }
             catch (Exception e)
             {
-                throw new Exception(string.Format(ConstResource.LocateValueErr, rowFilter, e.Message));
+                throw new Exception(string.Format(ConstResource.LocateValueErr, key, e.Message));
             }
         }
         /// <summary>
         /// Method for loading file
         /// and add to the datatable
-        /// databool exist if the cohnection is true then begin the load rest of file
-        /// tableName initialized the dataadapter to fill the data table with data
-        /// resultset combine both datatable and dataadapter
-        /// set to the dataset method to add the datatable data
         /// </summary>
         protected void LoadFile(string file)
         {
@@ -261,12 +257,12 @@ namespace Zensaro.Common.Data.Configurations
                 dataCommand.CommandType = CommandType.Text;
                 dataCommand.CommandText = DataTableQueries[(int)tableType];
 
-                var result = new SQLiteDataAdapter(dataCommand);
+                var adapter = new SQLiteDataAdapter(dataCommand);
 
                 var table = new DataTable(DataTableNames[(int)tableType]);
                 // A failure in any table aborts the whole load, leaving only the tables added
                 // before it.
-                result.Fill(table);
+                adapter.Fill(table);
                 set.Tables.Add(table);
             }
             catch (Exception ex)
@@ -320,22 +316,17 @@ namespace Zensaro.Common.Data.Configurations
         {
             try
             {
-                string _flag = string.Empty;
-
                 // Without filter the key is used as a raw DataView filter expression; an empty key
                 // returns every row.
-                if (key != string.Empty)
-                    _flag = key;
-
                 dataSet.Tables[DataTableNames[(int)DataTableNamesEnum.ParameterRaw]].DefaultView.RowFilter = filter ?
                     NameRowFilter(key) :
-                    _flag;
+                    key;
 
                 // The filtered rows are copied before the filter is cleared, so the caller's table
                 // stays independent of the cache.
-                var redult = dataSet.Tables[DataTableNames[(int)DataTableNamesEnum.ParameterRaw]].DefaultView.ToTable().Copy();
+                var result = dataSet.Tables[DataTableNames[(int)DataTableNamesEnum.ParameterRaw]].DefaultView.ToTable().Copy();
                 dataSet.Tables[DataTableNames[(int)DataTableNamesEnum.ParameterRaw]].DefaultView.RowFilter = string.Empty;
-                return redult;
+                return result;
             }
             catch (Exception e)
             {
@@ -352,14 +343,9 @@ namespace Zensaro.Common.Data.Configurations
         {
             try
             {
-                string _flag = string.Empty;
-
-                if (key != string.Empty)
-                    _flag = key;
-
                 dataSet.Tables[DataTableNames[(int)DataTableNamesEnum.ParameterView]].DefaultView.RowFilter = filter ?
                     NameRowFilter(key) :
-                    _flag;
+                    key;
 
                 var result = dataSet.Tables[DataTableNames[(int)DataTableNamesEnum.ParameterView]].DefaultView.ToTable().Copy();
                 dataSet.Tables[DataTableNames[(int)DataTableNamesEnum.ParameterView]].DefaultView.RowFilter = string.Empty;
@@ -412,8 +398,6 @@ namespace Zensaro.Common.Data.Configurations
         /// <param name="value">Value for the key</param>
         public void SetValue<T>(string key, T value)
         {
-            T _value = value;
-
             try
             {
                 string t = GetValueType(key);
@@ -458,7 +442,7 @@ namespace Zensaro.Common.Data.Configurations
                             ParameterTableHelper.ValueColNameParamRaw,
                             ParameterTableHelper.NameColNameParamRaw,
                             ParameterTableHelper.EditableColNameParamRaw);
-                    command.Parameters.AddWithValue("@value", string.Format("{0}", _value));
+                    command.Parameters.AddWithValue("@value", string.Format("{0}", value));
                     command.Parameters.AddWithValue("@key", key);
                     result = command.ExecuteNonQuery();
                 }
@@ -472,7 +456,7 @@ namespace Zensaro.Common.Data.Configurations
                 if (result > 0)
                 {
                     // The view is still filtered to key here, so index 0 is the row just updated.
-                    tempTable.DefaultView[0].Row[ParameterTableHelper.ValueColNameParamRaw] = _value.ToString();
+                    tempTable.DefaultView[0].Row[ParameterTableHelper.ValueColNameParamRaw] = value.ToString();
                     dataSet.Tables[DataTableNames[(int)DataTableNamesEnum.ParameterRaw]].DefaultView.RowFilter = string.Empty;
                 }
             }
@@ -518,7 +502,7 @@ namespace Zensaro.Common.Data.Configurations
 
         public DataTable InformationTableView(string key, bool filter = false)
         {
-            return GetInformation(DataTableNamesEnum.InformationView, key, filter); ;
+            return GetInformation(DataTableNamesEnum.InformationView, key, filter);
         }
         /// <summary>
         /// Method for handling get information 
@@ -528,16 +512,11 @@ namespace Zensaro.Common.Data.Configurations
         {
             try
             {
-                string _flag = string.Empty;
-
-                if (key != string.Empty)
-                    _flag = key;
-
                 // Unlike GetValues the filter is left in place, so later reads of this view keep
                 // it until another call resets it.
                 dataSet.Tables[DataTableNames[(int)tableType]].DefaultView.RowFilter = filter ?
                     NameRowFilter(key) :
-                    _flag;
+                    key;
 
                 return dataSet.Tables[DataTableNames[(int)tableType]].DefaultView.ToTable();
 
@@ -647,7 +626,7 @@ namespace Zensaro.Common.Data.Configurations
             try
             {
                 // A parameter that already exists returns false without running the insert.
-                var v = GetValue(key);
+                GetValue(key);
                 return false;
             }
             catch (Exception excp)
@@ -692,7 +671,7 @@ namespace Zensaro.Common.Data.Configurations
             {
                 // Updates only a key that can already be found in the cache; any lookup failure
                 // returns false.
-                var v = GetValue(key);
+                GetValue(key);
             }
             catch (Exception)
             {
