@@ -32,7 +32,7 @@ namespace Zensaro.Common.Data.Configurations
             {
                 // An index outside 0..9 makes the array access throw, which is rethrown as the
                 // unsupported type error; 4 gives "Double".
-                retval = (string)ValidTypes[valueType];
+                retval = ValidTypes[valueType];
             }
             catch (Exception e)
             {

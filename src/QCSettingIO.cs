@@ -38,8 +38,7 @@ namespace Zensaro.Common.Data.Configurations
                         var arrayTypeAttr = item.Attribute("arrayType");
                         if (arrayTypeAttr != null)
                         {
-                            var strArray = arrayTypeAttr.Value;
-                            itemSettings.ArrayType = strArray;
+                            itemSettings.ArrayType = arrayTypeAttr.Value;
 
                             var lastUsedAttr = item.Attribute("lastUsedDateTime");
                             if (lastUsedAttr != null)
@@ -53,14 +52,12 @@ namespace Zensaro.Common.Data.Configurations
                             // A Setting without a key attribute is dropped. One without a value
                             // attribute keeps its key with a null value, which matches how Save
                             // leaves that attribute out.
-                            itemSettings.Settings = settings.Select(x => new { x, key = x.Attribute("key") })
-                                                            .Select(k => new { k, value = k.x.Attribute("value") })
-                                                            .Where(k => k.k.key != null)
-                                                            .Select(k => new KeyValuePair<string, string>(
-                                                                                        k.k.key.Value,
-                                                                                        k.value != null ? k.value.Value : null
-                                                                                        )
-                                                                    ).ToList();
+                            itemSettings.Settings = (from x in settings
+                                                     let key = x.Attribute("key")
+                                                     let value = x.Attribute("value")
+                                                     where key != null
+                                                     select new KeyValuePair<string, string>(key.Value, value != null ? value.Value : null)
+                                                    ).ToList();
                             // A SettingSet without an arrayType attribute is skipped completely.
                             _qcSettings.Add(itemSettings);
                         }
@@ -104,7 +101,7 @@ namespace Zensaro.Common.Data.Configurations
                 document.Save(this._qcSettingsFile);
                 return true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }
@@ -179,8 +176,7 @@ namespace Zensaro.Common.Data.Configurations
                 {
                     return qcSettings;
                 }
-                var orderedSettings = qcSettings.OrderByDescending(o => o.LastUsedDateTime).ToList();
-                return orderedSettings;
+                return qcSettings.OrderByDescending(o => o.LastUsedDateTime).ToList();
             }
             catch (Exception ex)
             {
@@ -275,7 +271,7 @@ namespace Zensaro.Common.Data.Configurations
 
         public bool IsConfigurationAvailable()
         {
-            return (String.IsNullOrEmpty(ConfigurationFile)) ? false : true;
+            return !String.IsNullOrEmpty(ConfigurationFile);
         }
 
         #endregion
